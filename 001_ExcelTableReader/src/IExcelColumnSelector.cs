@@ -1,0 +1,7 @@
+namespace ExcelTableReader
+{
+	public interface IExcelColumnSelector
+	{
+		bool IncludeColumn(string header);
+	}
+}
