@@ -42,7 +42,7 @@ namespace ExcelTableReader
 			return column;
 		}
 
-		public ExcelTableColumn ColumnBeggining(string heading)
+		public ExcelTableColumn ColumnBeginning(string heading)
 		{
 			return columnKey
 				.FirstOrDefault(c => c.Key.StartsWith(heading, StringComparison.OrdinalIgnoreCase))

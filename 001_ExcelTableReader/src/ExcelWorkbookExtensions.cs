@@ -69,7 +69,7 @@ namespace ExcelTableReader
 
 		static string ToColumnLetter(int column)
 		{
-			if (column > 26)
+			if (column >= 26)
 				throw new ArgumentException(Resources.ColumnMustNotBeMoreThan26, "column");
 
 			var conversion = char.ConvertFromUtf32(@"A"[0] + column);

@@ -9,9 +9,9 @@ namespace MetaScope
     {
         private readonly NeutralMassFinder allPossibleCoumpoudsSearch;
         private readonly IEnumerable<ISearchAdduct> possibleAdducts;
-        private readonly RetentionTimeLimit timeLimit;
+        private readonly RetentionTimeSearchLimit timeLimit;
 
-        public AdductedFeatureFinder(IEnumerable<ISearchAdduct> possibleAdducts, NeutralMassFinder neutralMassFinder, RetentionTimeLimit timeLimit)
+        public AdductedFeatureFinder(IEnumerable<ISearchAdduct> possibleAdducts, NeutralMassFinder neutralMassFinder, RetentionTimeSearchLimit timeLimit)
         {
             allPossibleCoumpoudsSearch = neutralMassFinder;
             this.possibleAdducts = possibleAdducts.ToList();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Windows.Input;
+using MetaScope.Molfile;
 using Pritelio.Atlanta;
 using Pritelio.Atlanta.Extensions;
 using Pritelio.Atlanta.MVVM;
@@ -35,7 +36,7 @@ namespace MetaScope
             {
                 if (!CanDoMetFrag)
                     MsMsSearchType = MsMsSearchType.None;
-                this.RaisePropertyChanged(me => me.CanDoMetFrag);
+                this.RaisePropertyChanged(nameof(CanDoMetFrag));
             });
 
             SelectedParsingRuleSet = profile.ParsingRules;
@@ -75,7 +76,7 @@ namespace MetaScope
             // require a file if CCS is to be used & 'supplemental' source is selected
             var ccsErr = this.WhenAny(me => me.AdditionalPropertiesFromSupplementalFile, me => me.CCSSearchViewModel.Enabled, (file, useCcs) => new { UseFile = file.Value, UseCcs = useCcs.Value })
                              .Select( x => ( x.UseCcs && !x.UseFile ) ? "Please select an additional compound properties file" : string.Empty );
-            ccsErrorText = new ObservableAsPropertyHelper<string>(ccsErr, _ => this.RaisePropertyChanged(me => me.CcsErrorText), null, null);
+            ccsErrorText = new ObservableAsPropertyHelper<string>(ccsErr, _ => this.RaisePropertyChanged(nameof(CcsErrorText)), null, (string) null);
 
             var validations = new IValidatable[] { massSearchViewModel, retentionTimeSearchViewModel, ccsSearchViewModel,
                 databaseViewModel, supplementDatabaseViewModel, additionalPropertiesViewModel, metFragRelError, supplementMassError,
@@ -105,7 +106,7 @@ namespace MetaScope
             {
                 ParsingRuleSets = sdfFormatters.Items;
                 if (!(SelectedParsingRuleSet is ISdfFormatter))
-                    SelectedParsingRuleSet = SdfFormatters.ChooseAppropriateDefault(fileInfo.Name);
+                    SelectedParsingRuleSet = sdfFormatters.ChooseAppropriateDefault(fileInfo.Name);
             }
             else
             {
@@ -114,8 +115,8 @@ namespace MetaScope
                     SelectedParsingRuleSet = "MetaScope Excel";
             }
 
-            this.RaisePropertyChanged(me => me.ParsingRuleSets);
-            this.RaisePropertyChanged(me => me.SelectedParsingRuleSet);
+            this.RaisePropertyChanged(nameof(ParsingRuleSets));
+            this.RaisePropertyChanged(nameof(SelectedParsingRuleSet));
         }
 
         public IEnumerable<object> ParsingRuleSets { get; private set; }
@@ -127,7 +128,7 @@ namespace MetaScope
         public object SelectedParsingRuleSet
         {
             get { return selectedParsingRules; }
-            set { this.RaiseAndSetIfChanged(me => me.SelectedParsingRuleSet, ref selectedParsingRules, value); }
+            set { this.RaiseAndSetIfChanged(ref selectedParsingRules, value); }
         }
 
         private readonly DoubleWithToleranceTypeViewModel massSearchViewModel;
@@ -212,7 +213,7 @@ namespace MetaScope
         public string ProfileName
         {
             get { return profileName; }
-            set { this.RaiseAndSetIfChanged(me => me.ProfileName, ref profileName, value); }
+            set { this.RaiseAndSetIfChanged(ref profileName, value); }
         }
 
         private void CheckProfileName()
@@ -224,34 +225,34 @@ namespace MetaScope
         public string ProfileNameErrorMessage
         {
             get { return profileNameErrorMessage; }
-            set { this.RaiseAndSetIfChanged(me => me.ProfileNameErrorMessage, ref profileNameErrorMessage, value); }
+            set { this.RaiseAndSetIfChanged(ref profileNameErrorMessage, value); }
         }
 
         private bool canSave;
         public bool CanSave
         {
             get { return canSave; }
-            set { this.RaiseAndSetIfChanged(me => me.CanSave, ref canSave, value); }
+            set { this.RaiseAndSetIfChanged(ref canSave, value); }
         }
 
         private MsMsSearchType msMsSearchType;
         public MsMsSearchType MsMsSearchType
         {
             get { return msMsSearchType; }
-            set { this.RaiseAndSetIfChanged(me => me.MsMsSearchType, ref msMsSearchType, value); }
+            set { this.RaiseAndSetIfChanged(ref msMsSearchType, value); }
         }
 
         private AdditionalPropertiesSource additionalPropertiesSource;
         public AdditionalPropertiesSource AdditionalPropertiesSource
         {
             get { return additionalPropertiesSource; }
-            set { this.RaiseAndSetIfChanged(me => me.AdditionalPropertiesSource, ref additionalPropertiesSource, value); }
+            set { this.RaiseAndSetIfChanged(ref additionalPropertiesSource, value); }
         }
 
         public bool AdditionalPropertiesFromSupplementalFile
         {
             get { return additionalPropertiesFromSupplementalFile; }
-            set { this.RaiseAndSetIfChanged(me => me.AdditionalPropertiesFromSupplementalFile, ref additionalPropertiesFromSupplementalFile, value); }
+            set { this.RaiseAndSetIfChanged(ref additionalPropertiesFromSupplementalFile, value); }
         }
 
         public bool CanDoMetFrag

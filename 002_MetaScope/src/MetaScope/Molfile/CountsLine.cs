@@ -13,7 +13,7 @@ namespace MetaScope.Molfile
         public CountsLine(string input, int lineNo)
         {
             var reader = new FixedLengthLineReader(input);
-            reader.CheckLength("Counts", 39, lineNo);
+            reader.CheckLength("Counts", new[] { 39 }, lineNo);
             AtomCount = reader.ReadInt(3);
             BondCount = reader.ReadInt(3);
             AtomListCount = reader.ReadInt(3);

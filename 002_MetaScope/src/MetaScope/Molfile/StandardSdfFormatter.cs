@@ -153,7 +153,7 @@ namespace MetaScope.Molfile
             return url;
         }
 
-        public static string Scan(IDictionary<string, string> data, string[] keys)
+        public static string Scan(IDictionary<string, string> data, params string[] keys)
         {
             if (keys == null) return "";
 
