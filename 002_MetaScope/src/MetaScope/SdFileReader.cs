@@ -59,7 +59,7 @@ namespace MetaScope
                 catch (Exception e)
                 {
                     problems.Add(new SdFileException(e, reader));
-                    while (!reader.EndOfStream && reader.ReadLine() != EndOfRecord)
+                    while (recordLines.LastOrDefault()?.TrimEnd() != EndOfRecord && !reader.EndOfStream && reader.ReadLine() != EndOfRecord)
                     {
                     }
                 }

@@ -170,7 +170,7 @@ namespace MetaScope.Molfile
 
         private static string ScanKey(IDictionary<string, string> data, IEnumerable<string> args)
         {
-            return args.Where(data.ContainsKey).FirstOrDefault(arg => !ignorableValues.Contains(data[arg], StringComparer.InvariantCultureIgnoreCase));
+            return args.Where(data.ContainsKey).FirstOrDefault(arg => !string.IsNullOrWhiteSpace(data[arg]) && !ignorableValues.Contains(data[arg], StringComparer.InvariantCultureIgnoreCase));
         }
 
         /// <summary>
