@@ -47,6 +47,7 @@ public class SearchProfileTests : IDisposable
         var supplement = Existing("spectra.msp");
         var properties = Existing("properties.csv");
         editor.DatabaseViewModel.ChosenPath = database;
+        editor.SelectedParsingRuleSet = editor.ParsingRuleSets.Single(rules => rules.ToString() == "HMDB");
         editor.MsMsSearchType = MsMsSearchType.Database;
         editor.SupplementDatabaseViewModel.ChosenPath = supplement;
         editor.MassSearchViewModel.Value = 3;
@@ -80,9 +81,10 @@ public class SearchProfileTests : IDisposable
 
         var reedited = new EditSearchProfileViewModel(loaded[0], false, new FileInfoFactory());
         Assert.True(reedited.CanSave);
+        Assert.Contains(reedited.SelectedParsingRuleSet, reedited.ParsingRuleSets);
         foreach (var profile in loaded.Concat(new[] { reedited.CreateProfile() }))
         {
-            Assert.Equal(("Mcard", database, MsMsSearchType.Database, 7.0, supplement, AdditionalPropertiesSource.Supplemental, properties),
+            Assert.Equal(("HMDB", database, MsMsSearchType.Database, 7.0, supplement, AdditionalPropertiesSource.Supplemental, properties),
                 (profile.DataFormat, profile.DatabasePath, profile.MsMsSearchType, profile.MzPpm, profile.SupplementDatabasePath,
                 profile.AdditionalPropertiesSource, profile.AdditionalPropertiesPath));
             Assert.Equal(new[] { (true, 3.0, "Da"), (true, 0.4, "%"), (true, 1.5, "Å²"), (true, 0.02, "Da") },

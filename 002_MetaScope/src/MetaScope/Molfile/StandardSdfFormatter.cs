@@ -73,6 +73,12 @@ namespace MetaScope.Molfile
 
         public override string ToString() { return FormatterName; }
 
+        // Formatters are told apart by name, so that a profile's formatter read back from the
+        // profiles file is the one of that name in the editor's list.
+        public override bool Equals(object obj) { return obj is StandardSdfFormatter other && other.FormatterName == FormatterName; }
+
+        public override int GetHashCode() { return FormatterName.GetHashCode(); }
+
         public SdfInfo Format(string name, IDictionary<string, string> data, IList<IStructuredAtomModel> atoms, IList<StructuredBondModel> bonds)
         {
             data.Add("{name}", name);
