@@ -1,3 +1,6 @@
+/*
+ * One S-group of a V2000 molfile, as MPropertyParser fills it from the S-group property lines.
+ */
 using System.Collections.Generic;
 
 namespace MetaScope.Molfile
