@@ -59,8 +59,12 @@ namespace MetaScope
                 catch (Exception e)
                 {
                     problems.Add(new SdFileException(e, reader));
-                    while (recordLines.LastOrDefault()?.TrimEnd() != EndOfRecord && !reader.EndOfStream && reader.ReadLine() != EndOfRecord)
+                    // Skip to the end of the record, unless it failed after its end.
+                    if (recordLines.LastOrDefault()?.TrimEnd() != EndOfRecord)
                     {
+                        while (!reader.EndOfStream && reader.ReadLine() != EndOfRecord)
+                        {
+                        }
                     }
                 }
             }
