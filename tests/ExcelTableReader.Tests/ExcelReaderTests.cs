@@ -74,6 +74,7 @@ namespace ExcelTableReader.Tests
 			Assert.Null(all.Column("Mass"));
 			Assert.Equal(4, all.ColumnBeginning("MASS").Index);
 			Assert.Null(all.ColumnBeginning("Note"));
+			Assert.Contains("Charge", Assert.Throws<InvalidOperationException>(() => all.RequiredColumn("Charge")).Message);
 
 			var chosen = header.ReadColumnHeaders(new[] { "mass (g)" });
 			Assert.Null(chosen.Column("Name"));

@@ -65,6 +65,22 @@ public class SdFileDatabaseTests
         var text = File.ReadAllText(DataPath("sdf_records.sdf"));
         Assert.Equal(text.Substring(0, text.IndexOf("$$$$") + 4).Replace("\n", Environment.NewLine), recordCompoundSdfs["175"]);
         Assert.Equal(compounds.Select(compound => compound.CompoundId).Distinct().OrderBy(id => id), recordCompoundSdfs.Keys.OrderBy(id => id));
+
+        // Blank lines after the last record are no record; a record's name line may be blank.
+        var path = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(path, text.Replace("ammonium\n", "\n") + "\n\n");
+            var (trailed, trailedProblemLines) = Read(path, SdfFormatters.DefaultFormatter, additionalProperties);
+            Assert.Equal(new object[] { compounds[5].CompoundId, "", "H4N", 18.034374, null, "" }, Describe(trailed[5]));
+            Assert.Equal(compounds.Take(5).Select(Describe), trailed.Take(5).Select(Describe));
+            Assert.Equal(compounds.Count, trailed.Count);
+            Assert.Equal(problemLines, trailedProblemLines);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
     }
 
     [Theory]

@@ -48,7 +48,7 @@ namespace ExcelTableReader.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Cell {0} of key column is empty ({1} was expected.).
+        ///   Looks up a localized string similar to The key column {0} is missing from the header..
         /// </summary>
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         internal static string ColumnHeaderMissingFormat {

@@ -52,13 +52,15 @@ namespace MetaScope
                 recordLines = new List<string>();
                 try
                 {
-                    var compound = ReadRecord(compoundAdditionalProperties, requireRetentionTime);
-                    if (compound != null)
-                        compounds.Add(compound);
+                    compounds.Add(ReadRecord(compoundAdditionalProperties, requireRetentionTime));
                 }
                 catch (Exception e)
                 {
-                    problems.Add(new SdFileException(e, reader));
+                    var problem = new SdFileException(e, reader);
+                    // Blank lines after the last record are no record.
+                    if (recordLines.All(IsBlank) && RestIsBlank())
+                        break;
+                    problems.Add(problem);
                     // Skip to the end of the record, unless it failed after its end.
                     if (recordLines.LastOrDefault()?.TrimEnd() != EndOfRecord)
                     {
@@ -70,6 +72,23 @@ namespace MetaScope
             }
 
             return compounds;
+        }
+
+        private static bool IsBlank(string line)
+        {
+            return line.Trim().Length == 0;
+        }
+
+        private bool RestIsBlank()
+        {
+            while (!reader.EndOfStream)
+            {
+                recordLines.Add(reader.ReadLine());
+                if (!IsBlank(recordLines.Last()))
+                    return false;
+            }
+
+            return true;
         }
 
         private string NextLine()
@@ -84,8 +103,6 @@ namespace MetaScope
         private IPossibleCompoundIdentification ReadRecord(CompoundAdditionalProperties compoundAdditionalProperties, bool requireRetentionTime)
         {
             var name = NextLine();
-            if (name.Trim().Length == 0 && reader.EndOfStream)
-                return null;
             NextLine(); // program and time stamp
             NextLine(); // comment
             var counts = new CountsLine(NextLine(), reader.Line);
