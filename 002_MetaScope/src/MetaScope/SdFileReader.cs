@@ -83,8 +83,9 @@ namespace MetaScope
         {
             while (!reader.EndOfStream)
             {
-                recordLines.Add(reader.ReadLine());
-                if (!IsBlank(recordLines.Last()))
+                var line = reader.ReadLine();
+                recordLines.Add(line);
+                if (!IsBlank(line))
                     return false;
             }
 
@@ -164,7 +165,7 @@ namespace MetaScope
                     key = match.Groups[1].Value;
                     data[key] = string.Empty;
                 }
-                else if (line.Trim().Length == 0)
+                else if (IsBlank(line))
                     key = null;
                 else if (key != null)
                     data[key] = data[key].Length == 0 ? line.Trim() : data[key] + Environment.NewLine + line.Trim();
