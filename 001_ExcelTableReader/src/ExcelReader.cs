@@ -51,8 +51,16 @@ namespace ExcelTableReader
 				throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.CouldNotOpenFileFormat, Path.GetFileName(fileName), e.Message), e);
 			}
 
-			var sheets = workbook.Worksheets;
-			worksheet = (Worksheet) sheets[worksheetIndex];
+			try
+			{
+				var sheets = workbook.Worksheets;
+				worksheet = (Worksheet) sheets[worksheetIndex];
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
 		}
 
 		public static int OpenExcelApplicationsCount

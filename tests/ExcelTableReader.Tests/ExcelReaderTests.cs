@@ -38,11 +38,15 @@ namespace ExcelTableReader.Tests
 		}
 
 		[Fact]
-		public void MissingFileCannotBeOpened()
+		public void MissingFileOrWorksheetCannotBeOpened()
 		{
 			int open = ExcelReader.OpenExcelApplicationsCount;
 			var e = Assert.Throws<InvalidOperationException>(() => Open("missing.xlsx"));
 			Assert.StartsWith("Could not open file missing.xlsx: ", e.Message);
+			Assert.Equal(open, ExcelReader.OpenExcelApplicationsCount);
+
+			// a worksheet that the workbook lacks: Excel is quit all the same
+			Assert.ThrowsAny<Exception>(() => new ExcelReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "table.xlsx"), 2, 2, row => row.IsEmpty()));
 			Assert.Equal(open, ExcelReader.OpenExcelApplicationsCount);
 		}
 

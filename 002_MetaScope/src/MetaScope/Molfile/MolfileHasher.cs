@@ -32,10 +32,12 @@ namespace MetaScope.Molfile
 
         public static string Hash(string text)
         {
-            var cryptoProvider = MD5.Create();
-            var bytes = Encoding.ASCII.GetBytes(text);
-            var hashed = cryptoProvider.ComputeHash(bytes);
-            return Convert.ToBase64String(hashed);
+            using (var cryptoProvider = MD5.Create())
+            {
+                var bytes = Encoding.ASCII.GetBytes(text);
+                var hashed = cryptoProvider.ComputeHash(bytes);
+                return Convert.ToBase64String(hashed);
+            }
         }
 
     }
