@@ -12,9 +12,9 @@ namespace ExcelTableReader.Tests
 		static readonly ExcelTableColumns Columns = new ExcelTableRow(new object[] { "Text", "Empty", "Blank", "Number", "Wide" }, 1).ReadColumnHeaders();
 		static readonly ExcelTableRow Row = new ExcelTableRow(new object[] { "abc", null, "", 2.0 }, 3);
 
-		static ExcelReader Open(string file)
+		static ExcelReader Open(string file, int worksheetIndex = 1)
 		{
-			return new ExcelReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), 1, 2, row => row.IsEmpty());
+			return new ExcelReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), worksheetIndex, 2, row => row.IsEmpty());
 		}
 
 		static ExcelTableColumn C(string heading)
@@ -46,7 +46,7 @@ namespace ExcelTableReader.Tests
 			Assert.Equal(open, ExcelReader.OpenExcelApplicationsCount);
 
 			// a worksheet that the workbook lacks: Excel is quit all the same
-			Assert.ThrowsAny<Exception>(() => new ExcelReader(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "table.xlsx"), 2, 2, row => row.IsEmpty()));
+			Assert.ThrowsAny<Exception>(() => Open("table.xlsx", 2));
 			Assert.Equal(open, ExcelReader.OpenExcelApplicationsCount);
 		}
 
