@@ -53,8 +53,7 @@ namespace ExcelTableReader
 
 			try
 			{
-				var sheets = workbook.Worksheets;
-				worksheet = (Worksheet) sheets[worksheetIndex];
+				worksheet = (Worksheet) workbook.Worksheets[worksheetIndex];
 			}
 			catch
 			{

@@ -119,9 +119,9 @@ namespace ExcelTableReader
 			catch (InvalidCastException e)
 			{
 				var typeName = typeof (T).ToString().Replace("System.", string.Empty);
-				var columnValue = ExcelWorkbookExtensions.CellNumber(column.Index + 1, RowIndex);
+				var cellNumber = ExcelWorkbookExtensions.CellNumber(column.Index + 1, RowIndex);
 
-				var message = string.Format(CultureInfo.CurrentCulture, Resources.CouldNotConvertFormat, columnValue, entries[column.Index], typeName);
+				var message = string.Format(CultureInfo.CurrentCulture, Resources.CouldNotConvertFormat, cellNumber, entries[column.Index], typeName);
 
 				throw new ExcelTableIncorrectValueTypeException(message, e);
 			}

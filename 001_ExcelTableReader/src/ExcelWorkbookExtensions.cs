@@ -32,10 +32,10 @@ namespace ExcelTableReader
 			return new ExcelTableRow(cells.ToArray(), index);
 		}
 
-		static IEnumerable<object> ReadCells(this Worksheet worksheet, int rowIndex, int firstColumn, int coloumnCount)
+		static IEnumerable<object> ReadCells(this Worksheet worksheet, int rowIndex, int firstColumn, int columnCount)
 		{
 			var firstCell = CellNumber(firstColumn, rowIndex);
-			var lastCell = CellNumber(firstColumn + coloumnCount - 1, rowIndex);
+			var lastCell = CellNumber(firstColumn + columnCount - 1, rowIndex);
 
 			var range = worksheet.get_Range(firstCell, lastCell);
 
@@ -72,9 +72,7 @@ namespace ExcelTableReader
 			if (column >= 26)
 				throw new ArgumentException(Resources.ColumnMustNotBeMoreThan26, "column");
 
-			var conversion = char.ConvertFromUtf32(@"A"[0] + column);
-
-			return conversion;
+			return char.ConvertFromUtf32('A' + column);
 		}
 	}
 }
