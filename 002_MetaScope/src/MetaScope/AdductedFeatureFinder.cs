@@ -7,13 +7,13 @@ namespace MetaScope
 {
     public class AdductedFeatureFinder
     {
-        private readonly NeutralMassFinder allPossibleCoumpoudsSearch;
+        private readonly NeutralMassFinder allPossibleCompoundsSearch;
         private readonly IEnumerable<ISearchAdduct> possibleAdducts;
         private readonly RetentionTimeSearchLimit timeLimit;
 
         public AdductedFeatureFinder(IEnumerable<ISearchAdduct> possibleAdducts, NeutralMassFinder neutralMassFinder, RetentionTimeSearchLimit timeLimit)
         {
-            allPossibleCoumpoudsSearch = neutralMassFinder;
+            allPossibleCompoundsSearch = neutralMassFinder;
             this.possibleAdducts = possibleAdducts.ToList();
             this.timeLimit = timeLimit;
         }
@@ -21,29 +21,28 @@ namespace MetaScope
         public IEnumerable<IAdductedCompoundSearchResult> FindMatches(ISearchableAdductedCompound searchCompound)
         {
             var feature = searchCompound.AdductedFeatures.First();
-            foreach(var possibleIdentification in FindPossibles(feature, allPossibleCoumpoudsSearch))
+            foreach(var possibleIdentification in FindPossibles(feature, allPossibleCompoundsSearch))
             {
-                var singleCompoundDatabase = new NeutralMassFinder(new [] { possibleIdentification.Item1 }, allPossibleCoumpoudsSearch.Range);
+                var singleCompoundDatabase = new NeutralMassFinder(new [] { possibleIdentification.Item1 }, allPossibleCompoundsSearch.Range);
                 var results = searchCompound.AdductedFeatures.Select(f => AdductFor(f, singleCompoundDatabase)).ToList();
                 if (results.All(r => r != null))
                 {
-                    var rt = results.First().Feature.AdductedMz*results.First().Feature.Charge - results.First().AdductMass.Value;
+                    var neutralMass = results.First().Feature.AdductedMz*results.First().Feature.Charge - results.First().AdductMass.Value;
 
                     yield return new AdductedCompoundSearchResult(searchCompound,
                         possibleIdentification.Item1, results,
-                        new SearchScoreCalculator(searchCompound, possibleIdentification.Item1, timeLimit,  rt));
+                        new SearchScoreCalculator(searchCompound, possibleIdentification.Item1, timeLimit, neutralMass));
                 }
             }
         }
 
-        private IAdductSearchResult AdductFor(ISearchableFeature feature, NeutralMassFinder singleCompoundDataBase)
+        private IAdductSearchResult AdductFor(ISearchableFeature feature, NeutralMassFinder singleCompoundDatabase)
         {
             IAdductSearchResult foundIdentification = null;
-            var firstMatch = FindPossibles(feature, singleCompoundDataBase).FirstOrDefault();
+            var firstMatch = FindPossibles(feature, singleCompoundDatabase).FirstOrDefault();
             if (firstMatch != null)
             {
-                var possibleIdentification = firstMatch.Item2;
-                foundIdentification = new AdductSearchResult(feature, possibleIdentification);
+                foundIdentification = new AdductSearchResult(feature, firstMatch.Item2);
             }
 
             return foundIdentification;

@@ -61,7 +61,7 @@ namespace MetaScope
                                                 .IsElement))
                                 .Where(
                                     r =>
-                                         (timeRange).IsInWindow(r))
+                                         timeRange.IsInWindow(r))
                                 .Where(
                                     r =>
                                         ccsRange.IsInWindow(r))
@@ -75,9 +75,9 @@ namespace MetaScope
                         fragmentationSearchParameters,
                         cancellationToken);
                 var trackingResults = MetabolomicsSearchDataFlow.AddProgressTracking(msmsDatabaseMatchResults, progress, totalCompounds, cancellationToken, searchProgressTracker);
-                foreach (var youngOldMan in compoundsToSearch)
+                foreach (var compoundToSearch in compoundsToSearch)
                 {
-                    searchedResults.Post(youngOldMan);
+                    searchedResults.Post(compoundToSearch);
                 }
                 searchedResults.Complete();
                 results.AddRange(trackingResults.AsObservable().SelectMany(x => x).ToEnumerable());
