@@ -25,12 +25,12 @@ namespace MetaScope
         /// <summary>
         /// Instantiates an ExcelCompoundDatabaseReader that reads compound records from a file.
         /// </summary>
-        /// <param name="databeseFileName">Specifies the path of the Excel file from which compounds will be read.</param>
-        public ExcelCompoundDatabaseReader(string databeseFileName)
+        /// <param name="databaseFileName">Specifies the path of the Excel file from which compounds will be read.</param>
+        public ExcelCompoundDatabaseReader(string databaseFileName)
         {
             // The reader is created once and is the row source for every call to Compounds; it
             // stays open until Dispose is called.
-            excelReader = new ExcelReader(databeseFileName, 1, 32, row => row.IsEmpty()); 
+            excelReader = new ExcelReader(databaseFileName, 1, 32, row => row.IsEmpty()); 
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace MetaScope
         ~ExcelCompoundDatabaseReader() 
         { 
             // Dispose(false) does nothing here, because excelReader is disposed only when
-            // isDiposing is true, so the finalizer never touches the managed reader.
+            // isDisposing is true, so the finalizer never touches the managed reader.
             Dispose(false);
         }
 
@@ -181,10 +181,10 @@ namespace MetaScope
         /// <summary>
         /// Closes the Excel file.
         /// </summary>
-        /// <param name="isDiposing">Specifies whether the Excel reader should be disposed.</param>
-        protected virtual void Dispose(bool isDiposing) 
+        /// <param name="isDisposing">Specifies whether the Excel reader should be disposed.</param>
+        protected virtual void Dispose(bool isDisposing) 
         { 
-            if (isDiposing && excelReader != null) excelReader.Dispose(); // important - releases the locked file so the user can edit the database while this app runs
+            if (isDisposing && excelReader != null) excelReader.Dispose(); // important - releases the locked file so the user can edit the database while this app runs
         }
 
         /// <summary>
