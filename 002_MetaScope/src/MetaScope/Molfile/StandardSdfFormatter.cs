@@ -174,9 +174,9 @@ namespace MetaScope.Molfile
             return "";
         }
 
-        private static string ScanKey(IDictionary<string, string> data, IEnumerable<string> args)
+        private static string ScanKey(IDictionary<string, string> data, IEnumerable<string> keys)
         {
-            return args.Where(data.ContainsKey).FirstOrDefault(arg => !string.IsNullOrWhiteSpace(data[arg]) && !ignorableValues.Contains(data[arg], StringComparer.InvariantCultureIgnoreCase));
+            return keys.Where(data.ContainsKey).FirstOrDefault(key => !string.IsNullOrWhiteSpace(data[key]) && !ignorableValues.Contains(data[key], StringComparer.InvariantCultureIgnoreCase));
         }
 
         /// <summary>
