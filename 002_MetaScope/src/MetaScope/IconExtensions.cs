@@ -10,11 +10,10 @@ namespace MetaScope
     {
         public static ImageSource ToImageSource(this Icon icon)
         {
-            ImageSource imageSource = Imaging.CreateBitmapSourceFromHIcon(
+            return Imaging.CreateBitmapSourceFromHIcon(
                 icon.Handle,
                 Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
-            return imageSource;
         }
     }
 }

@@ -56,7 +56,7 @@ namespace MetaScope
         /// Any ParsingRules object that does not implement ISdfFormatter, including null, is
         /// reported as the Excel format.
         /// </summary>
-        public string DataFormat { get { return (ParsingRules is ISdfFormatter) ? ((ISdfFormatter)ParsingRules).FormatterName : "MetaScope Excel"; } }
+        public string DataFormat { get { return ParsingRules is ISdfFormatter formatter ? formatter.FormatterName : "MetaScope Excel"; } }
         /// <summary>
         /// The ppm value appears only for theoretical fragmentation, with up to three decimals: an
         /// MzPpm of 5 gives "5 ppm" and 2.12345 gives "2.123 ppm". Any other search type gives an
@@ -106,7 +106,7 @@ namespace MetaScope
             // Each Tolerance is rebuilt as a new object, so editing the copy's tolerances leaves
             // the original alone. ParsingRules is assigned by reference, so both profiles share
             // it. The initializer overwrites every value the constructor took from settings.
-            var result = new MetaScopeSearchProfile(UniqueNameGenerator.Generate(Name, namesToAvoid))
+            return new MetaScopeSearchProfile(UniqueNameGenerator.Generate(Name, namesToAvoid))
             {
                 AdditionalPropertiesPath = AdditionalPropertiesPath,
                 AdditionalPropertiesSource = AdditionalPropertiesSource,
@@ -120,7 +120,6 @@ namespace MetaScope
                 SupplementDatabasePath = SupplementDatabasePath,
                 SupplementMassTolerance = new Tolerance(SupplementMassTolerance.Enabled, SupplementMassTolerance.Value, SupplementMassTolerance.Type)
             };
-            return result;
         }
     }
 }

@@ -139,9 +139,8 @@ namespace MetaScope
                 var searchEngine = PrepareSearchEngine(reader, compoundAdditionalProperties, profile, currentCancellationToken);
                 currentCancellationToken.ThrowIfCancellationRequested();
                 HandleDatabaseFileProblems(reader, profile, uiDispatcher);
-                var possibleIdentification = searchEngine.PerformSearch(compoundsToSearch, currentCancellationToken, recordCompoundSdfs,
+                return searchEngine.PerformSearch(compoundsToSearch, currentCancellationToken, recordCompoundSdfs,
                     profile.GetFragmentationSearchParameters(IonizationMode), progress, AdductAggregator, searchProgressTracker).ToArray();
-                return possibleIdentification;
             }
         }
 
@@ -159,9 +158,8 @@ namespace MetaScope
                     .Cast<ICompoundSupplement>()
                     .ToList();
             });
-            var searchEngine = new MetaScopeSearchEngine(possibleCompounds, compoundSupplements, PossibleAdducts, profile.MassTolerance.Range,
+            return new MetaScopeSearchEngine(possibleCompounds, compoundSupplements, PossibleAdducts, profile.MassTolerance.Range,
                 new RetentionTimeSearchLimit(profile.RetentionTimeTolerance), new CcsSearchLimit(profile.CcsTolerance, HasDriftTimeData));
-            return searchEngine;
         }
 
         private void HandleDatabaseFileProblems(ICompoundDatabaseReader reader, MetaScopeSearchProfile profile, Dispatcher uiDispatcher)
@@ -192,8 +190,7 @@ namespace MetaScope
         private CancellationToken ResetAndGetNewCancellationToken()
         {
             cancellationTokenSource = new CancellationTokenSource();
-            var cancellationToken = cancellationTokenSource.Token;
-            return cancellationToken;
+            return cancellationTokenSource.Token;
         }
 
         private static ICompoundDatabaseReader SelectReader(MetaScopeSearchProfile profile, IRecordCompoundSdfs recordCompoundSdfs)
